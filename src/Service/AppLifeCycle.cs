@@ -1,0 +1,42 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using PelraRex;
+using Microsoft.Win32;
+
+namespace PelviNix.Service
+{
+    public class AppLifeCycle
+    {
+        public static int KillTask(string exeFileName)
+        {
+            return 0;
+        }
+
+        public static void RestartApplication()
+        {
+            // The new instance starts before the current one is stopped, and it gets the same
+            // UdmUnit.ExeParams arguments.
+            Process.Start(AppDomain.CurrentDomain.FriendlyName, UdmUnit.ExeParams); 
+            KillTask(AppDomain.CurrentDomain.FriendlyName);
+        }
+
+        /// <summary>
+        /// Swaps .exe and .old so an executable can be set aside and restored during an update.
+        /// Other names are left alone, and File.Move throws if the target already exists.
+        /// </summary>
+        public static void ChangeExeName(string fileName)
+        {
+            if (fileName.EndsWith(".exe"))
+            {
+                var newFileName = fileName.Replace(".exe", ".old");
+                File.Move(fileName, newFileName);
+            }
+            else if (fileName.EndsWith(".old"))
+            {
+                var newFileName = fileName.Replace(".old", ".exe");
+                File.Move(fileName, newFileName);
+            }
+        }
+    }
+}

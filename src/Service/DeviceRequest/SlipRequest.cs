@@ -1,0 +1,27 @@
+using PelviNix.MainWindow;
+using static System.BitConverter;
+using static PelviNix.Models.TagType;
+using static PelviNix.MainWindow.MainWindowViewModel;
+using static PelraRex.UdmUnit;
+
+namespace PelviNix.Service.DeviceRequest
+{
+    public class SlipRequest : Request
+    {
+        private readonly byte[] _bankCode;
+        private readonly string _data;
+
+        public SlipRequest(byte[] bankCode, string data) : base(16747134)
+        {
+            _bankCode = bankCode;
+            _data = data;
+        }
+        
+        protected override void AssignParams()
+        {
+            TagInfo[TrnSeqNo].MsgRenew(FindTag(_data, "DF 82 08", true));
+            TagInfo[AcquirerId].MsgRenew(_bankCode);
+
+        }
+    }
+}
