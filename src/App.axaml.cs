@@ -8,7 +8,7 @@ using PelraRex;
 using PelviNix.Models;
 using PelviNix.Service;
 using Avalonia.Styling;
-using PelviNix.Models.Banks;
+using static PelviNix.Models.Banks;
 
 namespace PelviNix
 {
@@ -37,6 +37,7 @@ namespace PelviNix
                 // The bank code must be set before the view model is built, because the view model
                 // is constructed with UdmUnit.BankCode.
                 UdmUnit.BankCode = DenizBank.AcqId;
+                UdmUnit.ExeParams = string.Join("&", desktop.Args ?? Array.Empty<string>());
                 var wt = new WebTransaction(currentDomain.BaseDirectory);
 
                 desktop.MainWindow = new MainWindow.MainWindow { DataContext = new MainWindow.MainWindowViewModel(wt, UdmUnit.BankCode, new Logger(logFilePath), currentDomain.BaseDirectory) };

@@ -1,6 +1,6 @@
 using Avalonia;
 using Avalonia.Controls;
-using Avalonia.Logging.Serilog;
+using Avalonia.ReactiveUI;
 using ReactiveUI;
 
 namespace PelviNix
@@ -21,7 +21,7 @@ namespace PelviNix
         private static AppBuilder BuildAvaloniaApp()
             => AppBuilder.Configure<App>()
                 .UsePlatformDetect()
-                .LogToDebug()
+                .LogToTrace()
                 .UseReactiveUI();
     }
 }
