@@ -6,7 +6,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using PelraRex;
 using PelviNix.Device;
-using PelviNix.Models;
+using TagType = PelviNix.Models.TagType;
 using static PelviNix.Models.TagType;
 using static PelraRex.UdmUnit;
 
@@ -61,7 +61,7 @@ namespace PelviNix.Service.DeviceRequest
             }
         }
 
-        public static string FindTag(string data, string tagName, bool hex = false)
+        public static string FindTag(string data, string tagName, bool hex = true, bool addSpaces = false)
         {
             var returnResult = "";
             var tagPointer = data.IndexOf(tagName, StringComparison.Ordinal);
@@ -82,6 +82,7 @@ namespace PelviNix.Service.DeviceRequest
                 {
                     returnResult += responseAsHex;
                 }
+                if (addSpaces) returnResult += " ";
             }
             return returnResult.Trim();
         }

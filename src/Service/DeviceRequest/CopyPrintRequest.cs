@@ -1,0 +1,24 @@
+using PelviNix.MainWindow;
+using static PelviNix.Models.TagType;
+using static PelraRex.UdmUnit;
+
+namespace PelviNix.Service.DeviceRequest
+{
+    public class CopyPrintRequest : Request
+    {
+        private readonly byte[] _bankCode;
+        private readonly WebTransaction _webTransaction;
+
+        public CopyPrintRequest(byte[] bankCode, WebTransaction dm) : base(DVCGMP3_COPY_PRINT_REQ)
+        {
+            _bankCode = bankCode;
+            _webTransaction = dm;
+        }
+
+        protected override void AssignParams()
+        {
+            TagInfo[AcquirerId].MsgRenew(_bankCode);
+            TagInfo[TrnSeqNo].MsgRenew(PosMessageUtility.GetEditHex(_webTransaction.PaymentValues.SeqNo, 3, true, false));
+        }
+    }
+}

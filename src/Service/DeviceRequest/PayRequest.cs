@@ -1,0 +1,30 @@
+using PelviNix.MainWindow;
+using static PelviNix.Models.TagType;
+using static PelraRex.UdmUnit;
+
+namespace PelviNix.Service.DeviceRequest
+{
+    public class PayRequest : Request
+    {
+        private readonly byte[] _bankCode;
+        private readonly WebTransaction _webTransaction;
+
+        public PayRequest(byte[] bankCode, WebTransaction dm) : base(Dvcgmp3PayReq)
+        {
+            _bankCode = bankCode;
+            _webTransaction = dm;
+        }
+
+        protected override void AssignParams()
+        {
+            var values = _webTransaction.PaymentValues;
+            TagInfo[AcquirerId].MsgRenew(_bankCode);
+            TagInfo[TrxType].MsgRenew(values.PaymentType);
+            TagInfo[Amount].MsgRenew(PosMessageUtility.GetEditHex(values.Amount, 6, false, false));
+            if (values.PaymentType == islemTaksitliSatis)
+                TagInfo[InsCount].MsgRenew(PosMessageUtility.GetEditHex(values.InsCount, 1, true, false));
+            if (values.PaymentType == islemIptal)
+                TagInfo[TrnSeqNo].MsgRenew(PosMessageUtility.GetEditHex(values.SeqNo, 3, true, false));
+        }
+    }
+}
