@@ -107,7 +107,7 @@ namespace PelviNix.MainWindow
                 try
                 {
                     var rand = new Random().Next();
-                    const string url = "https://storage.example/common/apps/pos/release/PelviNixTEB.exe?rand=";
+                    var url = UdmUnit.ApiUrlExe + "?rand=";
                     tempFile = _startupPath + nameSpace;
                     DownloadAndSaveAsync(url + rand, tempFile).Wait();
                 }

@@ -15,7 +15,7 @@ namespace PelraRex
         public static bool DevDebug { get; } = false;
 
         public static string ApiUrlBase = "https://api.invoice-platform.example";
-        public const string ApiUrlExe = "https://storage.invoice-platform.example/common/apps/pos/release/PosClient.exe";
+        public static string ApiUrlExe = "https://storage.invoice-platform.example/common/apps/pos/release/PosClient.exe";
         public static string ApiKey = "YOUR_API_KEY";
         public const string ApiUrlCheckVersion = "/app/pos";
         public const string ApiUrlCheckApp = "/dealer/app/pos";

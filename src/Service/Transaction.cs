@@ -29,6 +29,12 @@ namespace PelviNix.Service
                 return;
             }
 
+            // The version is checked next. A failed lookup or an update ends the run.
+            if (!await ValidateVersion())
+            {
+                return;
+            }
+
             // The invoice is fetched before the POS link is checked. A missing order therefore
             // ends the run without touching the terminal. End-of-day without a slip request and
             // DevDebug builds skip this step.
@@ -688,12 +694,14 @@ namespace PelviNix.Service
             // In DevDebug the version check is skipped.
             if (UdmUnit.DevDebug) return true;
 
-            // Only a failed lookup stops the run. A version the lookup reports as not valid still
-            // returns true.
+            // A failed lookup stops the run. A version the lookup reports as not valid hands over
+            // to the update, which ends the run.
             if (await _webTransaction.CheckVersion())
             {
                 if (!_webTransaction.ValidVersion())
                 {
+                    await _mainVm.DownloadNewExeFile();
+                    return false;
                 }
             }
             else
