@@ -193,7 +193,9 @@ namespace PelviNix.MainWindow
             D10Wrapper.D10_SetMsgDurationTimes(60000);
             D10Wrapper.D10_GetDurationTimes(ref ackTimeout, ref requestTimeout);
 
-            return D10Wrapper.D10_GETRequestMessage(ref tag, ref val, sb);
+            var rc = D10Wrapper.D10_GETRequestMessage(ref tag, ref val, sb);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(val.Data);
+            return rc;
         }
         public int GetResp(out uint mainTag, out LvData lvData)
         {
@@ -236,7 +238,9 @@ namespace PelviNix.MainWindow
 
         public static byte[] PrepareData(int msgType)
         {
-            return PrepareData(msgType, out _);
+            var tmp = PrepareData(msgType, out var lvData);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(lvData.Data);
+            return tmp;
         }
 
         public static byte[] PrepareData(int msgType, out LvData lvData)

@@ -3,6 +3,7 @@ using PelviNix.Device;
 using PelviNix.MainWindow;
 using PelviNix.Service.DeviceRequest;
 using System;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -103,6 +104,7 @@ namespace PelviNix.Service
                     }
 
                     var datastr = MainWindowViewModel.LogData(ref data);
+                    Marshal.FreeHGlobal(data.Data);
 
                     _mainVm.SaveLog(datastr);
 
@@ -247,6 +249,7 @@ namespace PelviNix.Service
                 }
 
                 var datastr = MainWindowViewModel.LogData(ref data);
+                Marshal.FreeHGlobal(data.Data);
 
                 _mainVm.SaveLog(datastr);
                 var responseCode = Request.FindTag(datastr, "DF EE 29");
@@ -423,6 +426,7 @@ namespace PelviNix.Service
             _mainVm.GetResp(out ul, out data);
 
             datastr = MainWindowViewModel.LogData(ref data);
+            Marshal.FreeHGlobal(data.Data);
             _mainVm.SaveLog(datastr);
 
             // The print response has its own container tag. A mismatch is logged, but the tag

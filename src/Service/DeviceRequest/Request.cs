@@ -32,6 +32,7 @@ namespace PelviNix.Service.DeviceRequest
             AssignParams();
             AttachParams();
             var code = SendRequest();
+            Marshal.FreeHGlobal(Data.Data);
             if (code == 0)
                 throw new TimeoutException();
             if (code != 1)
@@ -109,10 +110,16 @@ namespace PelviNix.Service.DeviceRequest
                 : 6;
         }
 
+        /// <summary>
+        /// Copies the array into unmanaged memory that the holder of the pointer frees with
+        /// Marshal.FreeHGlobal when it is done with it.
+        /// </summary>
         public static IntPtr ByteArrayToIntPtr(IEnumerable array)
         {
-            var handle = GCHandle.Alloc(array, GCHandleType.Pinned);
-            return handle.AddrOfPinnedObject();
+            var bytes = (byte[]) array;
+            var pointer = Marshal.AllocHGlobal(bytes.Length);
+            Marshal.Copy(bytes, 0, pointer, bytes.Length);
+            return pointer;
         }
     }
 }

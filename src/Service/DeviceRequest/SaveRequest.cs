@@ -22,6 +22,7 @@ namespace PelviNix.Service.DeviceRequest
         {
             
             var result = _vm.LogData(PrepareData(16748146, out var data));
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(Data.Data);
             Data = data;
             
             TagInfo[TrnSeqNo].MsgRenew(FindTag(result, "DF 82 08", true));
