@@ -21,7 +21,7 @@ namespace PelviNix.MainWindow
             if (useLeftPad && val.Length == 0)
                 return "";
 
-            var tranceiveString = LeftPad(val, len * 2);
+            var tranceiveString = useLeftPad ? LeftPad(val, len * 2) : RightPad(val, len * 2);
             if (convert)
                 tranceiveString = LeftPad(long.Parse(tranceiveString, NumberStyles.HexNumber).ToString(), len * 2);
 

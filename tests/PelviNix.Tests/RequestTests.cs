@@ -28,10 +28,11 @@ namespace PelviNix.Tests
         [Fact]
         public void GetEditHex_PadsToTheFieldLength()
         {
-            Assert.Equal("000000001250", PosMessageUtility.GetEditHex("1250", 6, false, false));
-            Assert.Equal("000031", PosMessageUtility.GetEditHex("1F", 3, false));
+            Assert.Equal("000000001250", PosMessageUtility.GetEditHex("1250", 6, true, false));
+            Assert.Equal("000031", PosMessageUtility.GetEditHex("1F", 3, true));
             Assert.Equal("", PosMessageUtility.GetEditHex("", 1, true, false));
             Assert.Equal("00", PosMessageUtility.GetEditHex("", 1, false, false));
+            Assert.Equal("1200", PosMessageUtility.GetEditHex("12", 2, false, false));
         }
     }
 }

@@ -20,7 +20,7 @@ namespace PelviNix.Service.DeviceRequest
             var values = _webTransaction.PaymentValues;
             TagInfo[AcquirerId].MsgRenew(_bankCode);
             TagInfo[TrxType].MsgRenew(values.PaymentType);
-            TagInfo[Amount].MsgRenew(PosMessageUtility.GetEditHex(values.Amount, 6, false, false));
+            TagInfo[Amount].MsgRenew(PosMessageUtility.GetEditHex(values.Amount, 6, true, false));
             if (values.PaymentType == islemTaksitliSatis)
                 TagInfo[InsCount].MsgRenew(PosMessageUtility.GetEditHex(values.InsCount, 1, true, false));
             if (values.PaymentType == islemIptal)
