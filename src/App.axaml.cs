@@ -21,7 +21,8 @@ namespace PelviNix
 
         public override void OnFrameworkInitializationCompleted()
         {
-            Debugger.Launch();
+            if (UdmUnit.DevDebug)
+                Debugger.Launch();
             // Only the classic desktop lifetime gets a main window.
             if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
             {
