@@ -104,6 +104,10 @@ namespace PelviNix.MainWindow
 
             try
             {
+                // A file already at the target path is set aside first, so that only this download
+                // counts as the update and the else branch below can restore it.
+                if (System.IO.File.Exists(_startupPath + nameSpace))
+                    AppLifeCycle.ChangeExeName(_startupPath + nameSpace);
                 try
                 {
                     var rand = new Random().Next();

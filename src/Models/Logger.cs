@@ -14,7 +14,7 @@ namespace PelviNix.Models
 
         public void Log(string value)
         {
-            string message = DateTime.Now.ToString("dd.MM.yyyy hh:mm:ss") + ": " + value;
+            string message = DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") + ": " + value;
             AppendLog(message);
         }
 

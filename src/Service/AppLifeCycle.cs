@@ -29,12 +29,12 @@ namespace PelviNix.Service
         {
             if (fileName.EndsWith(".exe"))
             {
-                var newFileName = fileName.Replace(".exe", ".old");
+                var newFileName = Path.ChangeExtension(fileName, ".old");
                 File.Move(fileName, newFileName);
             }
             else if (fileName.EndsWith(".old"))
             {
-                var newFileName = fileName.Replace(".old", ".exe");
+                var newFileName = Path.ChangeExtension(fileName, ".exe");
                 File.Move(fileName, newFileName);
             }
         }

@@ -97,7 +97,7 @@ namespace PelviNix.Service
 
                     // The response must carry this container tag for the payment type. Any other
                     // tag is reported as incomplete data ("0101") before the data is parsed.
-                    if (ul != 0x00ff8e72)
+                    if (rc > 0 && ul != 0x00ff8e72)
                     {
                         await HandleError("0101", "Istek Cevabi Bilgileri Eksik!", "Istek Cevabi Bilgileri Eksik!", "");
                         return;
@@ -411,8 +411,7 @@ namespace PelviNix.Service
             try
             {
                 // If preparing the request throws, the order is rejected and the process is told
-                // to exit. Execution then still continues to GetResp below, because there is no
-                // return.
+                // to exit.
                 _mainVm.AssignSlipReqParams(_mainVm.LogData(MainWindowViewModel.PrepareData(0x00ff8a7b)));
             }
             catch (Exception)
@@ -421,6 +420,7 @@ namespace PelviNix.Service
                 _mainVm.Status = "Yazdir Cevabi Bilgileri Eksik!";
                 _mainVm.SaveLog(_mainVm.Status);
                 await _mainVm.KillAndExit();
+                return;
             }
 
             _mainVm.GetResp(out ul, out data);
@@ -429,14 +429,15 @@ namespace PelviNix.Service
             Marshal.FreeHGlobal(data.Data);
             _mainVm.SaveLog(datastr);
 
-            // The print response has its own container tag. A mismatch is logged, but the tag
-            // switch below still runs on the same data.
+            // The print response has its own container tag. A mismatch is logged and ends the
+            // run.
             if (ul != 0x00ff8e7e)
             {
                 D10Wrapper.D10_SendByte(4, 1);
                 _mainVm.Status = "Yazdir Cevabi Bilgileri Eksik!";
                 _mainVm.SaveLog(_mainVm.Status);
                 await _mainVm.KillAndExit();
+                return;
             }
 
             switch (Request.FindTag(datastr, "DF EE 29"))
