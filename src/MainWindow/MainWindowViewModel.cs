@@ -44,7 +44,7 @@ namespace PelviNix.MainWindow
         private readonly byte[] _bankCode;
         private readonly Logger _logger;
         private readonly string _startupPath;
-        public Pos Pos { get; } = new Pos("COM9", 115200, '\0', '\u0008', '\0');
+        public Pos Pos { get; } = new Pos(UdmUnit.ComPort, UdmUnit.BaudRate, UdmUnit.Parity, UdmUnit.DataBits, UdmUnit.StopBits);
 
         public MainWindowViewModel(WebTransaction dm, byte[] bankCode, Logger logger, string startupPath)
         {
@@ -65,7 +65,7 @@ namespace PelviNix.MainWindow
             try
             {
                 IsBusy = true;
-                Pos.ConnectPos(60000, UdmUnit.ConnType);
+                Pos.ConnectPos(UdmUnit.AckTimeout, UdmUnit.ConnType);
                 await SendConfiguration();
 
                 await new Transaction(_webTransaction, this).Execute();
@@ -159,17 +159,15 @@ namespace PelviNix.MainWindow
             }
 
             GetResp();
-            this.LogData(PrepareData(16748144));
+            this.LogData(PrepareData(UdmUnit.Dvcgmp3ConfigResp));
         }
         
         private async Task SendConfiguration()
         {
             try
             {
-                const string tlvConfination = "00000050";
-                
-                Pos.ConnectPos(60000, UdmUnit.ConnType);
-                SendConfiguration(tlvConfination);
+                Pos.ConnectPos(UdmUnit.AckTimeout, UdmUnit.ConnType);
+                SendConfiguration(UdmUnit.kilitPasifSlipAc);
             }
             catch (Exception e)
             {
@@ -193,8 +191,8 @@ namespace PelviNix.MainWindow
             Array.Fill(data, (byte) 0x00);
             val.Data = Request.ByteArrayToIntPtr(data);
 
-            D10Wrapper.D10_SetAckDurationTimes(60000);
-            D10Wrapper.D10_SetMsgDurationTimes(60000);
+            D10Wrapper.D10_SetAckDurationTimes(UdmUnit.AckTimeout);
+            D10Wrapper.D10_SetMsgDurationTimes(UdmUnit.MsgTimeout);
             D10Wrapper.D10_GetDurationTimes(ref ackTimeout, ref requestTimeout);
 
             var rc = D10Wrapper.D10_GETRequestMessage(ref tag, ref val, sb);
@@ -208,8 +206,8 @@ namespace PelviNix.MainWindow
             uint ackTimeout = 0;
 
             System.Text.StringBuilder sb = new System.Text.StringBuilder(13);
-            D10Wrapper.D10_SetAckDurationTimes(60000);
-            D10Wrapper.D10_SetMsgDurationTimes(60000);
+            D10Wrapper.D10_SetAckDurationTimes(UdmUnit.AckTimeout);
+            D10Wrapper.D10_SetMsgDurationTimes(UdmUnit.MsgTimeout);
             D10Wrapper.D10_GetDurationTimes(ref ackTimeout, ref requestTimeout);
             lvData = new LvData {Data = Request.ByteArrayToIntPtr(new byte[4097])};
             return D10Wrapper.D10_GETRequestMessage(ref mainTag, ref lvData, sb);
@@ -249,7 +247,7 @@ namespace PelviNix.MainWindow
 
         public static byte[] PrepareData(int msgType, out LvData lvData)
         {
-            D10Wrapper.D10_SetMsgDurationTimes(60000);
+            D10Wrapper.D10_SetMsgDurationTimes(UdmUnit.MsgTimeout);
             lvData = new LvData {Data = Request.ByteArrayToIntPtr(new byte[4097])};
             D10Wrapper.D10_Prepare_Msg(msgType, ref lvData);
             byte[] tmp = new byte[lvData.DataL + 1];

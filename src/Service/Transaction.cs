@@ -97,7 +97,7 @@ namespace PelviNix.Service
 
                     // The response must carry this container tag for the payment type. Any other
                     // tag is reported as incomplete data ("0101") before the data is parsed.
-                    if (rc > 0 && ul != 0x00ff8e72)
+                    if (rc > 0 && ul != UdmUnit.Dvcgmp3PayResp)
                     {
                         await HandleError("0101", "Istek Cevabi Bilgileri Eksik!", "Istek Cevabi Bilgileri Eksik!", "");
                         return;
@@ -117,7 +117,7 @@ namespace PelviNix.Service
                         {
                             // Every exit path sends this same byte to the terminal before it
                             // reports or closes.
-                            D10Wrapper.D10_SendByte(4, 1);
+                            D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                             _mainVm.Status = "Islem Sonlandiriliyor...";
                             _webTransaction.PaymentValues.ErrorCode = "0004";
                             _webTransaction.PaymentValues.ErrorDescription = "Siparis Iptal Edildi!";
@@ -162,7 +162,7 @@ namespace PelviNix.Service
                     }
                     else if (rc == 0)
                     {
-                        D10Wrapper.D10_SendByte(4, 1);
+                        D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                         D10Wrapper.D10_CommsClose();
                         _mainVm.Status = "Istek Cevabi Zaman Asimina Ugradi!";
                         _mainVm.SaveLog(_mainVm.Status);
@@ -174,7 +174,7 @@ namespace PelviNix.Service
                     }
                     else
                     {
-                        D10Wrapper.D10_SendByte(4, 1);
+                        D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                         _mainVm.Status = "Istek Cevabi Alinamadi!";
                         _mainVm.SaveLog(_mainVm.Status);
                         _webTransaction.PaymentValues.ErrorCode = "0103";
@@ -191,7 +191,7 @@ namespace PelviNix.Service
                     if (++tryCount != 3)
                         continue;
 
-                    D10Wrapper.D10_SendByte(4, 1);
+                    D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                     D10Wrapper.D10_CommsClose();
                     _mainVm.Status = "Istek Zaman Asimina Ugradi!";
                     _mainVm.SaveLog(_mainVm.Status);
@@ -203,7 +203,7 @@ namespace PelviNix.Service
                 }
                 catch
                 {
-                    D10Wrapper.D10_SendByte(4, 1);
+                    D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                     _mainVm.Status = "Istek Basarisiz!";
                     _mainVm.SaveLog(_mainVm.Status);
                     _webTransaction.PaymentValues.ErrorCode = "0105";
@@ -241,7 +241,7 @@ namespace PelviNix.Service
                 _mainVm.GetResp(out var ul, out var data);
 
                 // The save response uses a different container tag from the payment response.
-                if (ul != 0x00ff8e7b)
+                if (ul != UdmUnit.DVCGMP3_SAVE_RESP)
                 {
                     _webTransaction.PaymentValues.ErrorDescription = "Kaydet Cevabi Bilgileri Eksik!";
                     await HandleError("1100", "Kaydet Cevabi Bilgileri Eksik!", "Kaydet Cevabi Bilgileri Eksik!", "");
@@ -334,7 +334,7 @@ namespace PelviNix.Service
                         // sends the fixed code "3936" in place of the bank's own code.
                         if (respCode != "" && respCode != "00" && respCode != "08" && respCode != "11" && respCode != "3030" && respCode != "3038" && respCode != "3131")
                         {
-                            D10Wrapper.D10_SendByte(4, 1);
+                            D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                             _mainVm.Status = "Istek Cevabi: Provizyon Alinamadi!\r\nBankaniz Ile Iletisime Geciniz.";
                             _mainVm.SaveLog(_mainVm.Status);
 
@@ -376,7 +376,7 @@ namespace PelviNix.Service
                                 }
                                 else if (!await _webTransaction.SendPayment())
                                 {
-                                    D10Wrapper.D10_SendByte(4, 1);
+                                    D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                                     _mainVm.Status = "Veriler Sunucuya Gönderilemedi!\r\n" +
                                         _webTransaction.PaymentValues.ErrorDescription;
                                     _mainVm.SaveLog(_mainVm.Status);
@@ -412,7 +412,7 @@ namespace PelviNix.Service
             {
                 // If preparing the request throws, the order is rejected and the process is told
                 // to exit.
-                _mainVm.AssignSlipReqParams(_mainVm.LogData(MainWindowViewModel.PrepareData(0x00ff8a7b)));
+                _mainVm.AssignSlipReqParams(_mainVm.LogData(MainWindowViewModel.PrepareData(UdmUnit.DVCGMP3_SAVE_REQ)));
             }
             catch (Exception)
             {
@@ -431,9 +431,9 @@ namespace PelviNix.Service
 
             // The print response has its own container tag. A mismatch is logged and ends the
             // run.
-            if (ul != 0x00ff8e7e)
+            if (ul != UdmUnit.DVCGMP3_PRINTOUT_RESP)
             {
-                D10Wrapper.D10_SendByte(4, 1);
+                D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                 _mainVm.Status = "Yazdir Cevabi Bilgileri Eksik!";
                 _mainVm.SaveLog(_mainVm.Status);
                 await _mainVm.KillAndExit();
@@ -443,23 +443,23 @@ namespace PelviNix.Service
             switch (Request.FindTag(datastr, "DF EE 29"))
             {
                 case "0010":
-                    D10Wrapper.D10_SendByte(4, 1);
+                    D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                     _mainVm.Status = "Yazdir Cevabi: Baglanti Kurulamadi!";
                     _mainVm.SaveLog(_mainVm.Status);
                     break;
                 case "0011":
-                    D10Wrapper.D10_SendByte(4, 1);
+                    D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                     _mainVm.Status = "Yazdir Cevabi: Cevap Alinamadi!";
                     _mainVm.SaveLog(_mainVm.Status);
                     break;
                 case "0042":
-                    D10Wrapper.D10_SendByte(4, 1);
+                    D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                     _mainVm.Status = "Yazdir Cevabi: Islem Yiginda Var, Slip Verilemiyor!";
                     _mainVm.SaveLog(_mainVm.Status);
                     break;
                 default:
                     {
-                        D10Wrapper.D10_SendByte(4, 1);
+                        D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                         // Any numeric status code that is not listed counts as success. A missing
                         // or non-numeric code counts as failure.
                         if (int.TryParse(Request.FindTag(datastr, "DF EE 29"), out _))
@@ -504,7 +504,7 @@ namespace PelviNix.Service
                 {
                     _mainVm.AssignAdditionalCopyParams();
                     var rc = _mainVm.GetResp();
-                    var datastr = _mainVm.LogData(MainWindowViewModel.PrepareData(0x00ff8e74));
+                    var datastr = _mainVm.LogData(MainWindowViewModel.PrepareData(UdmUnit.DVCGMP3_COPY_PRINT_RESP));
 
                     _mainVm.SaveLog(datastr);
 
@@ -512,13 +512,13 @@ namespace PelviNix.Service
                     // is reported even when the container is missing.
                     if (Request.FindTag(datastr, "DF EE 29").Trim() == "0040")
                     {
-                        D10Wrapper.D10_SendByte(4, 1);
+                        D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                         _mainVm.Status = "Islem Batch Icerisinde Bulunamadi!";
                         _mainVm.SaveLog(_mainVm.Status);
                     }
                     else if (Request.FindTag(datastr, "DF EE 29").Trim() == "0042")
                     {
-                        D10Wrapper.D10_SendByte(4, 1);
+                        D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                         _mainVm.Status = "Islem Icin Slip Verilemiyor!";
                         _mainVm.SaveLog(_mainVm.Status);
                     }
@@ -527,16 +527,16 @@ namespace PelviNix.Service
                         switch (rc)
                         {
                             case > 0:
-                                D10Wrapper.D10_SendByte(4, 1);
+                                D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                                 break;
                             case 0:
-                                D10Wrapper.D10_SendByte(4, 1);
+                                D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                                 D10Wrapper.D10_CommsClose();
                                 _mainVm.Status = "Ek Nusha Cevabi Zaman Asimina Ugradi!";
                                 _mainVm.SaveLog(_mainVm.Status);
                                 break;
                             default:
-                                D10Wrapper.D10_SendByte(4, 1);
+                                D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                                 _mainVm.Status = "Ek Nusha Cevabi Alinamadi!";
                                 _mainVm.SaveLog(_mainVm.Status);
                                 break;
@@ -544,7 +544,7 @@ namespace PelviNix.Service
                     }
                     else
                     {
-                        D10Wrapper.D10_SendByte(4, 1);
+                        D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                         _mainVm.Status = "Ek Nusha Cevabi Bilgileri Eksik!";
                         _mainVm.SaveLog(_mainVm.Status);
                     }
@@ -561,7 +561,7 @@ namespace PelviNix.Service
                     if (tryCount != 3)
                         continue;
 
-                    D10Wrapper.D10_SendByte(4, 1);
+                    D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                     _mainVm.Status = "Ek Nusha Alimi Zaman Asimina Ugradi!";
                     _mainVm.SaveLog(_mainVm.Status);
                     await _mainVm.KillAndExit();
@@ -569,7 +569,7 @@ namespace PelviNix.Service
                 }
                 catch
                 {
-                    D10Wrapper.D10_SendByte(4, 1);
+                    D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                     _mainVm.Status = "Ek Nusha Alinamadi!";
                     _mainVm.SaveLog(_mainVm.Status);
                     await _mainVm.KillAndExit();
@@ -595,13 +595,13 @@ namespace PelviNix.Service
                 {
                     _mainVm.AssignDaylightReqParams();
                     var rc = _mainVm.GetResp();
-                    var datastr = _mainVm.LogData(MainWindowViewModel.PrepareData(0x00ff8e75));
+                    var datastr = _mainVm.LogData(MainWindowViewModel.PrepareData(UdmUnit.DVCGMP3_BATCH_CLOSE_RESP));
 
                     _mainVm.SaveLog(datastr);
 
                     if (Request.FindTag(datastr, "DF EE 29").Trim() == "0021")
                     {
-                        D10Wrapper.D10_SendByte(4, 1);
+                        D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                         _mainVm.Status = "Gun Sonu Hatali!";
                         _mainVm.SaveLog(_mainVm.Status);
                     }
@@ -610,17 +610,17 @@ namespace PelviNix.Service
                         switch (rc)
                         {
                             case > 0:
-                                D10Wrapper.D10_SendByte(4, 1);
+                                D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                                 await _webTransaction.SendDaylight();
                                 break;
                             case 0:
-                                D10Wrapper.D10_SendByte(4, 1);
+                                D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                                 D10Wrapper.D10_CommsClose();
                                 _mainVm.Status = "Gunsonu Cevabi Zaman Asimina Ugradi!";
                                 _mainVm.SaveLog(_mainVm.Status);
                                 break;
                             default:
-                                D10Wrapper.D10_SendByte(4, 1);
+                                D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                                 _mainVm.Status = "Gunsonu Cevabi Alinamadi!";
                                 _mainVm.SaveLog(_mainVm.Status);
                                 break;
@@ -628,7 +628,7 @@ namespace PelviNix.Service
                     }
                     else
                     {
-                        D10Wrapper.D10_SendByte(4, 1);
+                        D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                         _mainVm.Status = "Gun Sonu Cevabi Bilgileri Eksik!";
                         _mainVm.SaveLog(_mainVm.Status);
                     }
@@ -643,7 +643,7 @@ namespace PelviNix.Service
                     if (tryCount != 3)
                         continue;
 
-                    D10Wrapper.D10_SendByte(4, 1);
+                    D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                     D10Wrapper.D10_CommsClose();
                     _mainVm.Status = "Gun Sonu Zaman Asimina Ugradi!";
                     _mainVm.SaveLog(_mainVm.Status);
@@ -652,7 +652,7 @@ namespace PelviNix.Service
                 }
                 catch (Exception)
                 {
-                    D10Wrapper.D10_SendByte(4, 1);
+                    D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                     _mainVm.Status = "Gun Sonu Alinamadi!";
                     _mainVm.SaveLog(_mainVm.Status);
                     await _mainVm.KillAndExit();
@@ -668,7 +668,7 @@ namespace PelviNix.Service
         /// </summary>
         private async Task HandleError(string errorCode, string errorMessage, string errorMessage2, string prefix = "Istek Cevabi: ")
         {
-            D10Wrapper.D10_SendByte(4, 1);
+            D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
             _mainVm.Status = prefix + errorMessage;
             _mainVm.SaveLog(_mainVm.Status);
 

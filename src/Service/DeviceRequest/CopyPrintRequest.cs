@@ -18,7 +18,7 @@ namespace PelviNix.Service.DeviceRequest
         protected override void AssignParams()
         {
             TagInfo[AcquirerId].MsgRenew(_bankCode);
-            TagInfo[TrnSeqNo].MsgRenew(PosMessageUtility.GetEditHex(_webTransaction.PaymentValues.SeqNo, 3, true, false));
+            TagInfo[TrnSeqNo].MsgRenew(PosMessageUtility.GetEditHex(_webTransaction.PaymentValues.SeqNo, tagMNGR_TRN_SEQ_NO_LEN, true, false));
         }
     }
 }

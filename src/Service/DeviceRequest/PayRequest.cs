@@ -20,11 +20,11 @@ namespace PelviNix.Service.DeviceRequest
             var values = _webTransaction.PaymentValues;
             TagInfo[AcquirerId].MsgRenew(_bankCode);
             TagInfo[TrxType].MsgRenew(values.PaymentType);
-            TagInfo[Amount].MsgRenew(PosMessageUtility.GetEditHex(values.Amount, 6, true, false));
+            TagInfo[Amount].MsgRenew(PosMessageUtility.GetEditHex(values.Amount, tagMNGR_AMOUNT_LEN, true, false));
             if (values.PaymentType == islemTaksitliSatis)
-                TagInfo[InsCount].MsgRenew(PosMessageUtility.GetEditHex(values.InsCount, 1, true, false));
+                TagInfo[InsCount].MsgRenew(PosMessageUtility.GetEditHex(values.InsCount, tagMNGR_INS_COUNT_LEN, true, false));
             if (values.PaymentType == islemIptal)
-                TagInfo[TrnSeqNo].MsgRenew(PosMessageUtility.GetEditHex(values.SeqNo, 3, true, false));
+                TagInfo[TrnSeqNo].MsgRenew(PosMessageUtility.GetEditHex(values.SeqNo, tagMNGR_TRN_SEQ_NO_LEN, true, false));
         }
     }
 }

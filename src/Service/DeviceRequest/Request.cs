@@ -41,7 +41,7 @@ namespace PelviNix.Service.DeviceRequest
 
         private static void TagFlagClean()
         {
-            for (var i = 0; i < 43; i++)
+            for (var i = 0; i < TagTypeSize; i++)
             {
                 var tagType = (TagType) i;
                 TagInfo[tagType].Flag = false;
@@ -90,24 +90,24 @@ namespace PelviNix.Service.DeviceRequest
         
         private int SendRequest()
         {
-            D10Wrapper.D10_SetMsgDurationTimes(60000);
-            D10Wrapper.D10_SetAckDurationTimes(60000);
+            D10Wrapper.D10_SetMsgDurationTimes(MsgTimeout);
+            D10Wrapper.D10_SetAckDurationTimes(AckTimeout);
 
             if (D10Wrapper.D10_Prepare_Msg(_msgType, ref Data) == -1)
                 return -1;
-            if (SendReceiveMessage() != 6)
+            if (SendReceiveMessage() != ACK)
                 return -1;
             return 1;
         }
 
         private int SendReceiveMessage()
         {
-            D10Wrapper.D10_SetAckDurationTimes(60000);
+            D10Wrapper.D10_SetAckDurationTimes(AckTimeout);
             byte[] message = new byte[Data.DataL];
             Marshal.Copy(Data.Data, message, 0, (int) Data.DataL);
-            return D10Wrapper.D10_SendReceiveMessage(message, Data.DataL) != 6
+            return D10Wrapper.D10_SendReceiveMessage(message, Data.DataL) != ACK
                 ? -1
-                : 6;
+                : ACK;
         }
 
         /// <summary>

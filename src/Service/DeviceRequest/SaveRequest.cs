@@ -11,7 +11,7 @@ namespace PelviNix.Service.DeviceRequest
         private readonly WebTransaction _webTransaction;
         private readonly MainWindow.MainWindowViewModel _vm;
 
-        public SaveRequest(byte[] bankCode, WebTransaction dm, MainWindow.MainWindowViewModel vm) : base(16747131)
+        public SaveRequest(byte[] bankCode, WebTransaction dm, MainWindow.MainWindowViewModel vm) : base(DVCGMP3_SAVE_REQ)
         {
             _bankCode = bankCode;
             _webTransaction = dm;
@@ -21,7 +21,7 @@ namespace PelviNix.Service.DeviceRequest
         protected override void AssignParams()
         {
             
-            var result = _vm.LogData(PrepareData(16748146, out var data));
+            var result = _vm.LogData(PrepareData(Dvcgmp3PayResp, out var data));
             System.Runtime.InteropServices.Marshal.FreeHGlobal(Data.Data);
             Data = data;
             

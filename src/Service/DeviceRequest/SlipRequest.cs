@@ -11,7 +11,7 @@ namespace PelviNix.Service.DeviceRequest
         private readonly byte[] _bankCode;
         private readonly string _data;
 
-        public SlipRequest(byte[] bankCode, string data) : base(16747134)
+        public SlipRequest(byte[] bankCode, string data) : base(DVCGMP3_PRINTOUT_REQ)
         {
             _bankCode = bankCode;
             _data = data;
