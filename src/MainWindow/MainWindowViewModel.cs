@@ -46,9 +46,9 @@ namespace PelviNix.MainWindow
         private readonly string _startupPath;
         public Pos Pos { get; } = new Pos(UdmUnit.ComPort, UdmUnit.BaudRate, UdmUnit.Parity, UdmUnit.DataBits, UdmUnit.StopBits);
 
-        public MainWindowViewModel(WebTransaction dm, byte[] bankCode, Logger logger, string startupPath)
+        public MainWindowViewModel(WebTransaction webTransaction, byte[] bankCode, Logger logger, string startupPath)
         {
-            _webTransaction = dm;
+            _webTransaction = webTransaction;
             _bankCode = bankCode;
             _logger = logger;
             _startupPath = startupPath;
@@ -96,7 +96,7 @@ namespace PelviNix.MainWindow
 
         public async Task DownloadNewExeFile()
         {
-            const string nameSpace = "PelviNixTEB.exe";
+            const string exeFileName = "PelviNixTEB.exe";
 
             var tempFile = "";
 
@@ -106,13 +106,13 @@ namespace PelviNix.MainWindow
             {
                 // A file already at the target path is set aside first, so that only this download
                 // counts as the update and the else branch below can restore it.
-                if (System.IO.File.Exists(_startupPath + nameSpace))
-                    AppLifeCycle.ChangeExeName(_startupPath + nameSpace);
+                if (System.IO.File.Exists(_startupPath + exeFileName))
+                    AppLifeCycle.ChangeExeName(_startupPath + exeFileName);
                 try
                 {
                     var rand = new Random().Next();
                     var url = UdmUnit.ApiUrlExe + "?rand=";
-                    tempFile = _startupPath + nameSpace;
+                    tempFile = _startupPath + exeFileName;
                     DownloadAndSaveAsync(url + rand, tempFile).Wait();
                 }
                 finally

@@ -4,22 +4,22 @@ namespace PelviNix.Models
 {
     public readonly struct VersionInfo
     {
-        private readonly int _v1;
-        private readonly int _v2;
-        private readonly int _v3;
-        private readonly int _v4;
+        private readonly int _major;
+        private readonly int _minor;
+        private readonly int _build;
+        private readonly int _private;
         
         public VersionInfo(FileVersionInfo versionInfo)
         {
-            _v1 = versionInfo.FileMajorPart;
-            _v2 = versionInfo.FileMinorPart;
-            _v3 = versionInfo.FileBuildPart;
-            _v4 = versionInfo.FilePrivatePart;
+            _major = versionInfo.FileMajorPart;
+            _minor = versionInfo.FileMinorPart;
+            _build = versionInfo.FileBuildPart;
+            _private = versionInfo.FilePrivatePart;
         }
 
         public override string ToString()
         {
-            return $"{_v1}.{_v2}.{_v3}.{_v4}";
+            return $"{_major}.{_minor}.{_build}.{_private}";
         }
 
         public bool Equals(string versionString)

@@ -15,9 +15,9 @@ namespace PelviNix.Service
 
         private readonly MainWindowViewModel _mainVm;
 
-        public Transaction(WebTransaction dm, MainWindowViewModel mainVm)
+        public Transaction(WebTransaction webTransaction, MainWindowViewModel mainVm)
         {
-            _webTransaction = dm;
+            _webTransaction = webTransaction;
             _mainVm = mainVm;
         }
 
@@ -93,11 +93,11 @@ namespace PelviNix.Service
                 {
                     _mainVm.AssignPaymentParams();
 
-                    var rc = _mainVm.GetResp(out var ul, out var data);
+                    var rc = _mainVm.GetResp(out var mainTag, out var data);
 
                     // The response must carry this container tag for the payment type. Any other
                     // tag is reported as incomplete data ("0101") before the data is parsed.
-                    if (rc > 0 && ul != UdmUnit.Dvcgmp3PayResp)
+                    if (rc > 0 && mainTag != UdmUnit.Dvcgmp3PayResp)
                     {
                         await HandleError("0101", "Istek Cevabi Bilgileri Eksik!", "Istek Cevabi Bilgileri Eksik!", "");
                         return;
@@ -238,10 +238,10 @@ namespace PelviNix.Service
             try
             {
                 _mainVm.AssignSaveReqParams();
-                _mainVm.GetResp(out var ul, out var data);
+                _mainVm.GetResp(out var mainTag, out var data);
 
                 // The save response uses a different container tag from the payment response.
-                if (ul != UdmUnit.DVCGMP3_SAVE_RESP)
+                if (mainTag != UdmUnit.DVCGMP3_SAVE_RESP)
                 {
                     _webTransaction.PaymentValues.ErrorDescription = "Kaydet Cevabi Bilgileri Eksik!";
                     await HandleError("1100", "Kaydet Cevabi Bilgileri Eksik!", "Kaydet Cevabi Bilgileri Eksik!", "");
@@ -294,9 +294,9 @@ namespace PelviNix.Service
         /// </summary>
         private async Task<bool> HandlePayment(string data, string respCode)
         {
-            var tag1 = Request.FindTag(data, "DF EE 29");
+            var statusCode = Request.FindTag(data, "DF EE 29");
 
-            switch (tag1)
+            switch (statusCode)
             {
                 case "0010":
                     await HandleError(Request.FindTag(data, "DF EE 29"), "Baglanti Kurulamadi!", "Baglanti Kurulamadi!", "Istek Cevabi: ");
@@ -402,7 +402,7 @@ namespace PelviNix.Service
         /// </summary>
         private async Task Print()
         {
-            uint ul;
+            uint mainTag;
             LvData data;
             var datastr = "";
 
@@ -423,7 +423,7 @@ namespace PelviNix.Service
                 return;
             }
 
-            _mainVm.GetResp(out ul, out data);
+            _mainVm.GetResp(out mainTag, out data);
 
             datastr = MainWindowViewModel.LogData(ref data);
             Marshal.FreeHGlobal(data.Data);
@@ -431,7 +431,7 @@ namespace PelviNix.Service
 
             // The print response has its own container tag. A mismatch is logged and ends the
             // run.
-            if (ul != UdmUnit.DVCGMP3_PRINTOUT_RESP)
+            if (mainTag != UdmUnit.DVCGMP3_PRINTOUT_RESP)
             {
                 D10Wrapper.D10_SendByte(UdmUnit.Eot, 1);
                 _mainVm.Status = "Yazdir Cevabi Bilgileri Eksik!";

@@ -9,10 +9,10 @@ namespace PelviNix.Service.DeviceRequest
         private readonly byte[] _bankCode;
         private readonly WebTransaction _webTransaction;
 
-        public CopyPrintRequest(byte[] bankCode, WebTransaction dm) : base(DVCGMP3_COPY_PRINT_REQ)
+        public CopyPrintRequest(byte[] bankCode, WebTransaction webTransaction) : base(DVCGMP3_COPY_PRINT_REQ)
         {
             _bankCode = bankCode;
-            _webTransaction = dm;
+            _webTransaction = webTransaction;
         }
 
         protected override void AssignParams()

@@ -9,10 +9,10 @@ namespace PelviNix.Service.DeviceRequest
         private readonly byte[] _bankCode;
         private readonly WebTransaction _webTransaction;
 
-        public PayRequest(byte[] bankCode, WebTransaction dm) : base(Dvcgmp3PayReq)
+        public PayRequest(byte[] bankCode, WebTransaction webTransaction) : base(Dvcgmp3PayReq)
         {
             _bankCode = bankCode;
-            _webTransaction = dm;
+            _webTransaction = webTransaction;
         }
 
         protected override void AssignParams()

@@ -11,10 +11,10 @@ namespace PelviNix.Service.DeviceRequest
         private readonly WebTransaction _webTransaction;
         private readonly MainWindow.MainWindowViewModel _vm;
 
-        public SaveRequest(byte[] bankCode, WebTransaction dm, MainWindow.MainWindowViewModel vm) : base(DVCGMP3_SAVE_REQ)
+        public SaveRequest(byte[] bankCode, WebTransaction webTransaction, MainWindow.MainWindowViewModel vm) : base(DVCGMP3_SAVE_REQ)
         {
             _bankCode = bankCode;
-            _webTransaction = dm;
+            _webTransaction = webTransaction;
             _vm = vm;
         }
 
