@@ -7,7 +7,6 @@ using Avalonia.Markup.Xaml;
 using PelraRex;
 using PelviNix.Models;
 using PelviNix.Service;
-using Avalonia.Styling;
 using static PelviNix.Models.Banks;
 
 namespace PelviNix

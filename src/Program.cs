@@ -1,7 +1,5 @@
 using Avalonia;
-using Avalonia.Controls;
 using Avalonia.ReactiveUI;
-using ReactiveUI;
 
 namespace PelviNix
 {

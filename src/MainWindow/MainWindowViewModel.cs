@@ -10,7 +10,6 @@ using PelviNix.Models;
 using PelviNix.Service;
 using PelviNix.Service.DeviceRequest;
 using PelviNix.Setup;
-using static System.BitConverter;
 
 namespace PelviNix.MainWindow
 {
@@ -217,8 +216,7 @@ namespace PelviNix.MainWindow
         {
             byte[] tmp = new byte[data.DataL];
             System.Runtime.InteropServices.Marshal.Copy(data.Data, tmp, 0, (int) data.DataL);
-            string t = BitConverter.ToString(tmp).Replace("-", " ");
-            return t;
+            return BitConverter.ToString(tmp).Replace("-", " ");
         }
 
         public string LogData(byte[] data)

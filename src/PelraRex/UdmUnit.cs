@@ -1,7 +1,6 @@
 using PelviNix.Models;
 using System;
 using System.Collections.Generic;
-using System.Text;
 using ValueType = PelviNix.Models.ValueType;
 
 namespace PelraRex

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using PelraRex;
-using Microsoft.Win32;
 
 namespace PelviNix.Service
 {

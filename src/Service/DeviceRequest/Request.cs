@@ -1,13 +1,9 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
-using PelraRex;
 using PelviNix.Device;
 using TagType = PelviNix.Models.TagType;
-using static PelviNix.Models.TagType;
 using static PelraRex.UdmUnit;
 
 namespace PelviNix.Service.DeviceRequest
@@ -114,9 +110,8 @@ namespace PelviNix.Service.DeviceRequest
         /// Copies the array into unmanaged memory that the holder of the pointer frees with
         /// Marshal.FreeHGlobal when it is done with it.
         /// </summary>
-        public static IntPtr ByteArrayToIntPtr(IEnumerable array)
+        public static IntPtr ByteArrayToIntPtr(byte[] bytes)
         {
-            var bytes = (byte[]) array;
             var pointer = Marshal.AllocHGlobal(bytes.Length);
             Marshal.Copy(bytes, 0, pointer, bytes.Length);
             return pointer;

@@ -1,4 +1,3 @@
-using static System.BitConverter;
 using static PelviNix.Models.TagType;
 using static PelviNix.MainWindow.MainWindowViewModel;
 using static PelraRex.UdmUnit;

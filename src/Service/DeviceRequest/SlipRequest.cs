@@ -1,7 +1,4 @@
-using PelviNix.MainWindow;
-using static System.BitConverter;
 using static PelviNix.Models.TagType;
-using static PelviNix.MainWindow.MainWindowViewModel;
 using static PelraRex.UdmUnit;
 
 namespace PelviNix.Service.DeviceRequest
