@@ -299,34 +299,34 @@ namespace PelviNix.Service
             switch (statusCode)
             {
                 case "0010":
-                    await HandleError(Request.FindTag(data, "DF EE 29"), "Baglanti Kurulamadi!", "Baglanti Kurulamadi!", "Istek Cevabi: ");
+                    await HandleError(statusCode, "Baglanti Kurulamadi!", "Baglanti Kurulamadi!", "Istek Cevabi: ");
                     return true;
                 case "0011":
-                    await HandleError(Request.FindTag(data, "DF EE 29"), "Cevap Alinamadi!", "Cevap Alinamadi!", "Istek Cevabi: ");
+                    await HandleError(statusCode, "Cevap Alinamadi!", "Cevap Alinamadi!", "Istek Cevabi: ");
                     return true;
                 case "0020":
-                    await HandleError(Request.FindTag(data, "DF EE 29"), "Gun Sonu Yapilmali!", "Gun Sonu Yapilmali!", "Istek Cevabi: ");
+                    await HandleError(statusCode, "Gun Sonu Yapilmali!", "Gun Sonu Yapilmali!", "Istek Cevabi: ");
                     return true;
                 case "0021":
-                    await HandleError(Request.FindTag(data, "DF EE 29"), "Gun Sonu Hatali!", "Gun Sonu Hatali!", "Istek Cevabi: ");
+                    await HandleError(statusCode, "Gun Sonu Hatali!", "Gun Sonu Hatali!", "Istek Cevabi: ");
                     return true;
                 case "0030":
-                    await HandleError(Request.FindTag(data, "DF EE 29"), "Terminal Keyleri Yuklenmeli!", "Terminal Keyleri Yuklenmeli!", "Istek Cevabi: ");
+                    await HandleError(statusCode, "Terminal Keyleri Yuklenmeli!", "Terminal Keyleri Yuklenmeli!", "Istek Cevabi: ");
                     return true;
                 case "0031":
-                    await HandleError(Request.FindTag(data, "DF EE 29"), "Terminal Kurulum Yapilmali!", "Terminal Kurulum Yapilmali!", "Istek Cevabi: ");
+                    await HandleError(statusCode, "Terminal Kurulum Yapilmali!", "Terminal Kurulum Yapilmali!", "Istek Cevabi: ");
                     return true;
                 case "0032":
-                    await HandleError(Request.FindTag(data, "DF EE 29"), "Terminal Key Exchange Yapilmali!", "Terminal Key Exchange Yapilmali!", "Istek Cevabi: ");
+                    await HandleError(statusCode, "Terminal Key Exchange Yapilmali!", "Terminal Key Exchange Yapilmali!", "Istek Cevabi: ");
                     return true;
                 case "0033":
-                    await HandleError(Request.FindTag(data, "DF EE 29"), "Terminal Parametre Yuklenmeli/Guncellenmeli!", "Terminal Parametre Yuklenmeli/Guncellenmeli!", "Istek Cevabi: ");
+                    await HandleError(statusCode, "Terminal Parametre Yuklenmeli/Guncellenmeli!", "Terminal Parametre Yuklenmeli/Guncellenmeli!", "Istek Cevabi: ");
                     return true;
                 case "0040":
-                    await HandleError(Request.FindTag(data, "DF EE 29"), "Islem Yigin Icerisinde Bulunamadi!", "Islem Yigin Icerisinde Bulunamadi!", "Istek Cevabi: ");
+                    await HandleError(statusCode, "Islem Yigin Icerisinde Bulunamadi!", "Islem Yigin Icerisinde Bulunamadi!", "Istek Cevabi: ");
                     return true;
                 case "0043":
-                    await HandleError(Request.FindTag(data, "DF EE 29"), "Yiginda Islem Yok!", "Yiginda Islem Yok!", "Istek Cevabi: ");
+                    await HandleError(statusCode, "Yiginda Islem Yok!", "Yiginda Islem Yok!", "Istek Cevabi: ");
                     return true;
                 default:
                     {
