@@ -22,14 +22,15 @@ namespace PelviNix.Service
 
         /// <summary>
         /// Swaps .exe and .old so an executable can be set aside and restored during an update.
-        /// Other names are left alone, and File.Move throws if the target already exists.
+        /// Other names are left alone. Setting aside replaces a .old left by an earlier update; restoring
+        /// throws if the .exe already exists.
         /// </summary>
         public static void ChangeExeName(string fileName)
         {
             if (fileName.EndsWith(".exe"))
             {
                 var newFileName = Path.ChangeExtension(fileName, ".old");
-                File.Move(fileName, newFileName);
+                File.Move(fileName, newFileName, true);
             }
             else if (fileName.EndsWith(".old"))
             {

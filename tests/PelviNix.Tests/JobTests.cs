@@ -183,6 +183,24 @@ namespace PelviNix.Tests
             Assert.Contains("Uygulama Guncelleme Hatasi!", _p.Log);
             Assert.Null(_p.Order("ORD-1")["status"]);
             Assert.False(_p.TerminalUsed);
+
+            // Earlier updates leave PelviNixTEB.exe and PelviNixTEB.old in the program's folder.
+            var exe = Path.Combine(Platform.ProgramDir, "PelviNixTEB.exe");
+            var old = Path.ChangeExtension(exe, ".old");
+            File.WriteAllText(exe, "current");
+            File.WriteAllText(old, "earlier");
+            try
+            {
+                _p.Run("token=ORD-1&exe=" + _p.Url + "/missing/PelviNix.exe");
+
+                Assert.Contains("Dosya indirilemedi!", _p.Log);
+                Assert.Equal("current", File.ReadAllText(exe));
+            }
+            finally
+            {
+                File.Delete(exe);
+                File.Delete(old);
+            }
         }
     }
 }
